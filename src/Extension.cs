@@ -1,0 +1,23 @@
+public static class Extension {
+
+    static UnityEngine.Transform container = null;
+
+    public static void RemoveContainer()
+    {
+        container = null;
+    }
+
+    public static void ResetContainer()
+    {
+        if (container == null)
+        {
+            container = UnityEngine.GameObject.Find("Container").transform;
+        }
+
+    }
+    public static void DestroyObject( this UnityEngine.GameObject obj )
+    {
+        obj.transform.parent = container; 
+        obj.SetActive(false);
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+using MiniJSON;
+
+public class FreezeModeImageController : MonoBehaviour
+{
+    public void HandleCloseFreezeModeImage()
+    {
+        gameObject.SetActive(false);
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Update check key events
+/// </summary>
+public interface IInput{
+
+    void Update();
+
+}

@@ -1,0 +1,6 @@
+public enum RenderingMode {
+    Opaque,
+    Cutout,
+    Fade,
+    Transparent
+}

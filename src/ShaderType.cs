@@ -1,0 +1,7 @@
+public enum ShaderType {
+    None,
+    StandardMetallic,
+    StandardSpecular,
+    UnlitTexture,
+    UnlitTransparent
+}

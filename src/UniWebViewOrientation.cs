@@ -1,0 +1,8 @@
+/// <summary>
+/// Orientation used for the web view
+/// </summary>
+public enum UniWebViewOrientation
+{
+    Portrait,
+    LandScape
+}
