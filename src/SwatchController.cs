@@ -5,11 +5,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Vuforia;
 
-public interface ISwatch
-{
-    event EventHandler<PredicateEventArg> OnUISwitch;
-}
-
 public class SwatchController : MonoBehaviour, ISwatch, ITrackingEventListener
 {
     public event EventHandler<PredicateEventArg> OnUISwitch = (object obj, PredicateEventArg value) => { return; };

@@ -9,7 +9,7 @@ using MiniJSON;
 [DisallowMultipleComponent]
 public class WebViewController : MonoBehaviour
 {
-    public enum View { None, ThreeD, AugReal, Freeze }
+    public enum View { None, ThreeD, AugReal, Freeze, Start }
 
     private enum SceneType { None, Start, Discover, AR }
 
