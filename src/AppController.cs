@@ -139,7 +139,7 @@ public class
         var fbInit = false;
         LoadInfoFile(ref fbInit);
         ParseLaunchParams();
-        var appStateMachine = GetComponent<AppStateMachine>();
+        appStateMachine = GetComponent<AppStateMachine>();
         appStateMachine.Initialize();
         networkController = GetComponent<NetworkController>();
         webViewController = GetComponent<WebViewController>();
@@ -161,6 +161,7 @@ public class
         if (Application.loadedLevelName == TechSceneName)
         {
             arCamera = GameObject.Find("ARCamera");
+            StartCoroutine(Init(false));
         }
     }
 

@@ -111,7 +111,7 @@ public class DownloadController : MonoBehaviour {
     IEnumerator DownloadProductData(string productID, System.Action<string> result) {
         // we check if the app has been correctly initialized because we can receive a few products
         // link in the same time, it block less by waiting in MivoNixScene
-        while (Application.loadedLevelName != "MivoNixScene") { yield return null; }
+        while (Application.loadedLevelName != AppController.TechSceneName) { yield return null; }
         StringBuilder urlStr = new StringBuilder(Singleton<AppController>.Instance.GetDataURL());
         urlStr.Append("product/");
         urlStr.Append(productID);

@@ -33,7 +33,7 @@ public class DownloadFreezeUI : MonoBehaviour, ISetFromConfig
     IEnumerator GetDataFromServer(string serverUrl, string url)
     {
         byte[] bytes = null;
-        string path = "https://cdn.example/media/ar-instructions/scan-first.png";
+        string path = serverUrl + url;
         yield return Singleton<AppController>.Instance.StartCoroutine(Download.LoadAsset(path, (result) => bytes = result, false, true));
         
         Texture2D texture = new Texture2D(4, 4);

@@ -20,4 +20,9 @@ public static class Extension {
         obj.transform.parent = container; 
         obj.SetActive(false);
     }
+    public static void SetMeshRenderer(this UnityEngine.GameObject obj, UnityEngine.Material material, UnityEngine.Texture texture)
+    {
+        material.mainTexture = texture;
+        obj.AddComponent<UnityEngine.MeshRenderer>().sharedMaterial = material;
+    }
 }

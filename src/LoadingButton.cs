@@ -11,7 +11,7 @@ public class LoadingButton : MonoBehaviour
 
     void OnLevelWasLoaded()
     {
-        if (Application.loadedLevelName == "MivoNixScene")
+        if (Application.loadedLevelName == AppController.TechSceneName)
         {
             if (onLevelLoaded != null)
             {

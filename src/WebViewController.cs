@@ -29,6 +29,8 @@ public class WebViewController : MonoBehaviour
     private string webState;
 
     private UniWebView webView;
+    [SerializeField]
+    private GameObject winEditorPanel;
     private bool initialized;
 
     void Awake()
@@ -41,7 +43,10 @@ public class WebViewController : MonoBehaviour
         switch (Application.loadedLevelName)
         {
             case "SDDiscoverScene":
-                LoadDiscoverSceneMacEditor();
+                if (Application.platform == RuntimePlatform.WindowsEditor)
+                    WinEditorPlatform.LoadDiscoverSceneWinEditor(winEditorPanel, ViewProduct);
+                else
+                    LoadDiscoverSceneMacEditor();
                 string url = Singleton<AppController>.Instance.GetDataURL();
                 if (url.EndsWith("/"))
                 {
@@ -292,7 +297,7 @@ public class WebViewController : MonoBehaviour
 
     public void EvaluatingJS(string result)
     {
-        if (result == null) { return; }
+        if (result == null || webView == null) { return; }
         Debug.Log("Evaluating : " + result);
         webView.EvaluatingJavaScript(result);
     }

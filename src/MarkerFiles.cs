@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class MarkerFiles
+{
+    public string markerXmlURL;
+    public string markerDatURL;
+}

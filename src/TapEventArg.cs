@@ -1,0 +1,6 @@
+/// <summary>
+/// A tap on the screen (ITouchInputEventHandler.OnTap)
+/// </summary>
+public class TapEventArg : System.EventArgs
+{
+}
