@@ -312,7 +312,7 @@ public class
                     state = AppStateMachine.AppState.Scene3D;
                     break;
                 case WebViewController.View.AugReal:
-                    state = AppStateMachine.AppState.ScanAR;
+                    state = AppStateMachine.AppState.TutorialAR;
                     break;
                 case WebViewController.View.Freeze:
                     state = AppStateMachine.AppState.FreezeView;
