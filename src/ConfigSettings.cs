@@ -13,9 +13,13 @@ public class ConfigSettings : IDisposable
     public MarkerFiles markerfiles;
 
     /// <summary>
-    /// Nothing to release: the settings are plain data read inside a using
+    /// The settings are read inside a using: drop them after it
     /// </summary>
     public void Dispose()
     {
+        features = null;
+        labels = null;
+        images = null;
+        markerfiles = null;
     }
 }

@@ -11,5 +11,7 @@ public class Info : IDisposable
 
     public void Dispose()
     {
+        name = null;
+        brand = null;
     }
 }
