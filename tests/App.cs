@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -17,11 +18,7 @@ public class Server : IDisposable
 
     public Server()
     {
-        string repo = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(repo, "stubs", "content")))
-        {
-            repo = Path.GetDirectoryName(repo.TrimEnd('/'));
-        }
+        string repo = Repo();
         Content = Path.Combine(Path.GetTempPath(), "jalrovex-content-" + Guid.NewGuid().ToString("N"));
         foreach (string file in Directory.GetFiles(Path.Combine(repo, "stubs", "content"), "*", SearchOption.AllDirectories))
         {
@@ -34,6 +31,11 @@ public class Server : IDisposable
         process = Process.Start(start);
         string line = process.StandardOutput.ReadLine();
         Environment.SetEnvironmentVariable("http_proxy", "http://" + line.Substring(line.LastIndexOf(' ') + 1));
+    }
+
+    private static string Repo([CallerFilePath] string source = null)
+    {
+        return Path.GetDirectoryName(Path.GetDirectoryName(source));
     }
 
     public void Dispose()
