@@ -114,6 +114,14 @@ public static class Program
         }
     }
 
+    // The sample textures are solid colours: the first pixel names one.
+    static string Pixel(Texture2D t)
+    {
+        if (t == null) return "none";
+        Color32 c = t.GetPixels()[0];
+        return "#" + c.r.ToString("x2") + c.g.ToString("x2") + c.b.ToString("x2");
+    }
+
     static void Print(Transform t, string path)
     {
         StringBuilder sb = new StringBuilder("  " + path);
@@ -130,6 +138,10 @@ public static class Program
         if (button != null && image != null && image.color != Color.white) sb.Append(" color=" + image.color);
         CanvasGroup group = t.GetComponent<CanvasGroup>();
         if (group != null) sb.Append(" alpha=" + group.alpha);
+        MeshFilter mesh = t.GetComponent<MeshFilter>();
+        if (mesh != null && mesh.mesh != null) sb.Append(" vertices=" + mesh.mesh.vertexCount);
+        Renderer r = t.GetComponent<Renderer>();
+        if (r != null && r.sharedMaterial != null) sb.Append(" shader=\"" + r.sharedMaterial.shader.name + "\" texture=" + Pixel(r.sharedMaterial.mainTexture as Texture2D));
         Console.WriteLine(sb);
         foreach (Transform child in t)
         {
