@@ -81,6 +81,7 @@ public class NetworkController : MonoBehaviour
 			(string result) => { configJSON = result; }, 
 			(string value) => { newDate = value; }
 		));
+		checkConfigSentinel = false;
 
 		if (configJSON == null) {
 			Debug.LogError ("No config found");

@@ -83,8 +83,17 @@ public class Web2App
         }
 
         link = null;
+        if (Application.loadedLevelName == AppController.TechSceneName)
+        {
+            // leaving the product goes through the state machine, as the back button does
+            controller.GetComponent<AppStateMachine>().SetState(AppStateMachine.AppState.Discover, true);
+        }
+        else
+        {
+            controller.LoadScene(AppController.DiscoverSceneName, WebViewController.View.None);
+        }
+        // set after the switch: leaving the product scene clears it
         LaunchedByWeb2App = true;
-        controller.LoadScene(AppController.DiscoverSceneName, WebViewController.View.None);
     }
 
     /// <summary>
