@@ -58,8 +58,8 @@ public static class Scenes
         AdviceText at = advice.GetComponent<AdviceText>();
         GameObject corners = Add(edge, "Corners", typeof(RectTransform), typeof(UICornerFX));
         foreach (string c in new[] { "TopLeft", "TopRight", "BottomLeft", "BottomRight" }) Add(corners, c, typeof(Image));
-        GameObject rotation = Add(edge, "RotationCanvas", typeof(Image));
-        Btn(rotation, "RotationBtn", () => ui.OnRotation(true));
+        GameObject rotation = Add(edge, "RotationCanvas", typeof(Image), typeof(RotationClip));
+        On(rotation.GetComponent<RotationClip>().onEnd, () => ui.OnRotation(true));
         rotation.SetActive(false);
         GameObject scan = Btn(edge, "ScanBtn", ua.ButtonActionScan, an.HandleOnScan);
         GameObject reset = Btn(edge, "ResetTransformBtn", ui.ResetTransformButtonAction, ua.ButtonActionResetTransform);
@@ -169,7 +169,11 @@ public static class Scenes
 
     static void Tech()
     {
-        Add(Add(null, "ARCamera", typeof(QCARBehaviour), typeof(QCARCameraController)), "Camera", typeof(Camera));
+        GameObject arCamera = Add(null, "ARCamera", typeof(QCARBehaviour), typeof(QCARCameraController));
+        Add(arCamera, "Camera", typeof(Camera));
+        // where the device is held, looking down at the marker
+        arCamera.transform.position = new Vector3(0f, 0.6f, -0.8f);
+        arCamera.transform.rotation = Quaternion.Euler(37f, 0f, 0f);
         Add(null, "3DCamera", typeof(Camera), typeof(Camera3DPositioning)).tag = "Scene3D";
         Add(null, "3DBackground").tag = "Scene3D";
         GameObject target = Add(null, "UserDefinedTarget", typeof(ImageTargetBehaviour), typeof(LocalTrackTarget));

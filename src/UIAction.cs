@@ -144,7 +144,7 @@ public class UIAction : MonoBehaviour
         if (appState != null)
         {
             AppStateMachine.AppState setState = appState.CurrentAppState == AppStateMachine.AppState.HelpScreen
-                ? AppStateMachine.AppState.SceneAR
+                ? appState.PreviousAppState
                 : AppStateMachine.AppState.HelpScreen;
             appState.SetState(setState, false);
         }

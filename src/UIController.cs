@@ -462,7 +462,7 @@ public class UIController : MonoBehaviour, IAppStateListener, IGUIControl, ISetF
 		GameObject arModel = productObject.transform.Find("Container").gameObject;
 		Helper.SetActiveWithCheck(arModel, false);
 
-		Sharing.SharePicture(productObject.name, prodId, () => { isSharing = false; });
+		Sharing.SharePicture(productObject.name, prodId, () => { isSharing = false; Helper.SetActiveWithCheck(arModel, true); });
 	}
 
 	public void HandleOnOrientationChange()

@@ -1,5 +1,6 @@
 // Stand-in for Vuforia's CloudRecoBehaviour, ICloudRecoEventHandler and TargetFinder (Vuforia is not available on this machine).
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 namespace Vuforia
@@ -13,17 +14,19 @@ namespace Vuforia
 
     public class CloudRecoBehaviour : MonoBehaviour
     {
-        private readonly List<ICloudRecoEventHandler> mHandlers = new List<ICloudRecoEventHandler>();
+        // Kept outside the component so that an Instantiate copy never shares its original's handlers.
+        private static readonly ConditionalWeakTable<CloudRecoBehaviour, List<ICloudRecoEventHandler>> sHandlers
+            = new ConditionalWeakTable<CloudRecoBehaviour, List<ICloudRecoEventHandler>>();
         private bool mScanning;
 
         public void RegisterEventHandler(ICloudRecoEventHandler eventHandler)
         {
-            mHandlers.Add(eventHandler);
+            sHandlers.GetOrCreateValue(this).Add(eventHandler);
         }
 
         internal void SendSearchResult(TargetFinder.TargetSearchResult result)
         {
-            foreach (ICloudRecoEventHandler handler in mHandlers.ToArray())
+            foreach (ICloudRecoEventHandler handler in sHandlers.GetOrCreateValue(this).ToArray())
             {
                 handler.OnNewSearchResult(result);
             }
@@ -31,7 +34,7 @@ namespace Vuforia
 
         void Start()
         {
-            foreach (ICloudRecoEventHandler handler in mHandlers.ToArray())
+            foreach (ICloudRecoEventHandler handler in sHandlers.GetOrCreateValue(this).ToArray())
             {
                 handler.OnInitialized();
             }
@@ -45,7 +48,7 @@ namespace Vuforia
                 return;
             }
             mScanning = !mScanning;
-            foreach (ICloudRecoEventHandler handler in mHandlers.ToArray())
+            foreach (ICloudRecoEventHandler handler in sHandlers.GetOrCreateValue(this).ToArray())
             {
                 handler.OnStateChanged(mScanning);
             }

@@ -67,7 +67,8 @@ namespace Vuforia
 
         public TrackableBehaviour CreateTrackable(TrackableSource trackableSource, GameObject gameObject)
         {
-            return Add(new ImageTarget(trackableSource.Name, new Vector2(trackableSource.Width, trackableSource.Width)), gameObject);
+            trackableSource.Behaviour = Add(new ImageTarget(trackableSource.Name, new Vector2(trackableSource.Width, trackableSource.Width)), gameObject);
+            return trackableSource.Behaviour;
         }
 
         public bool Destroy(Trackable trackable, bool destroyGameObject)
@@ -133,6 +134,7 @@ namespace Vuforia
     {
         internal readonly string Name;
         internal readonly float Width;
+        internal TrackableBehaviour Behaviour;
 
         internal TrackableSource(string name, float width)
         {

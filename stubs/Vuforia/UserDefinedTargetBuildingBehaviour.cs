@@ -60,6 +60,11 @@ namespace Vuforia
             {
                 handler.OnNewTrackableSource(source);
             }
+            // the camera is pointing at what the target was built from: it is tracked at once
+            if (source.Behaviour != null)
+            {
+                source.Behaviour.SetStatus(TrackableBehaviour.Status.TRACKED);
+            }
         }
     }
 }
