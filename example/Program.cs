@@ -108,6 +108,8 @@ public static class Program
     {
         AppStateMachine app = UnityEngine.Object.FindObjectOfType<AppStateMachine>();
         Console.WriteLine("scene " + Application.loadedLevelName + ", state " + (app == null || app.CurrentState == null ? "-" : app.CurrentState.ToString()));
+        UniWebView web = UnityEngine.Object.FindObjectOfType<UniWebView>();
+        if (web != null) Console.WriteLine("web view " + (UniWebViewHost.IsShown(web) ? "shown " : "hidden ") + web.url);
         foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
         {
             if (go.transform.parent == null) Print(go.transform, go.name);
@@ -142,6 +144,11 @@ public static class Program
         if (mesh != null && mesh.mesh != null) sb.Append(" vertices=" + mesh.mesh.vertexCount);
         Renderer r = t.GetComponent<Renderer>();
         if (r != null && r.sharedMaterial != null) sb.Append(" shader=\"" + r.sharedMaterial.shader.name + "\" texture=" + Pixel(r.sharedMaterial.mainTexture as Texture2D));
+        SpriteRenderer picture = t.GetComponent<SpriteRenderer>();
+        if (picture != null && picture.sprite != null) sb.Append(" sprite=" + picture.sprite.texture.width + "x" + picture.sprite.texture.height);
+        Camera camera = t.GetComponent<Camera>();
+        if (camera != null) sb.Append(" camera fov=" + camera.fieldOfView + " at " + t.position + " rotation " + t.rotation.eulerAngles);
+        if (t.parent != null && t.parent.GetComponent<LoadingBar>() != null) sb.Append(" fill=" + ((RectTransform)t).anchorMax.x);
         Console.WriteLine(sb);
         foreach (Transform child in t)
         {

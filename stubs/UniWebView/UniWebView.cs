@@ -13,6 +13,7 @@ public class UniWebView : MonoBehaviour
     public UniWebViewEdgeInsets insets;
     public bool bouncesEnable;
 
+    internal bool shown;
     private WWW mPage;
     private string mPageUrl;
 
@@ -35,11 +36,13 @@ public class UniWebView : MonoBehaviour
     public void Show()
     {
         Debug.Log("[webview] show");
+        shown = true;
     }
 
     public void Hide()
     {
         Debug.Log("[webview] hide");
+        shown = false;
     }
 
     public void CleanCache()

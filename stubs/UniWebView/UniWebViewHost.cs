@@ -7,6 +7,12 @@ public static class UniWebViewHost
 {
     private static readonly List<string> sQueue = new List<string>();
 
+    /// <summary>Whether the web view is shown on the screen.</summary>
+    public static bool IsShown(UniWebView webView)
+    {
+        return webView.shown;
+    }
+
     /// <summary>
     /// A uniwebview://path?k=v line goes to OnReceivedMessage of every live UniWebView; any other line is a JSON
     /// action object (or array of them) that the page queues. False for a line that is neither.

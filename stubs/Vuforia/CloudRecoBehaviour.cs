@@ -96,7 +96,10 @@ namespace Vuforia
             GameObject copy = (GameObject)Object.Instantiate(gameObject);
             ImageTarget target = new ImageTarget(result.TargetName, new Vector2(1f, 1f));
             mTracked.Add(target);
-            return TrackerManager.Instance.GetStateManager().Associate(target, copy);
+            ImageTargetBehaviour behaviour = TrackerManager.Instance.GetStateManager().Associate(target, copy);
+            // the camera is pointing at the match: it is tracked at once
+            behaviour.SetStatus(TrackableBehaviour.Status.TRACKED);
+            return behaviour;
         }
 
         public void ClearTrackables(bool destroyGameObjects)
