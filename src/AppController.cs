@@ -128,7 +128,7 @@ public class
 
     void Awake()
     {
-        web2App = new Web2App(this, webViewController);
+        web2App = new Web2App(this, GetComponent<WebViewController>());
         gameObject.GetComponent<UIDeviceSelector>().Init();
         StartCoroutine(CheckOnlineConnection(InitAppController));
     }

@@ -279,7 +279,7 @@ public class AppStateMachine : StateMachine, IAppState ,ITrackingEventListener  
 	{
         foreach(var obj in appStateListener)
         {
-		    obj.SetSwatchOn (true);
+		    obj.SetSwatchOn (false);
         }
 	}
 	

@@ -28,6 +28,7 @@ public class DownloadController : MonoBehaviour {
 
     GameObject productParent;
     GameObject container;
+    GameObject groundPlane;
 
     MarkerController marker;
     UIController uiController;
@@ -124,12 +125,14 @@ public class DownloadController : MonoBehaviour {
                 new object[] { Singleton<AppController>.Instance.ApplicationName, productID, www.error, this.GetType().ToString(), "DownloadProductData" });
             uiController.SetMessage("A problem occured.\nThe product could not be downloaded");
             result(null);
+            www.Dispose();
             yield break;
         }
 
         Singleton<AppController>.Instance.NetworkError(false);
         Debug.Log(www.text);
         result(www.text);
+        www.Dispose();
     }
     void HandleOnPressTexture(TextureStorage obj) {
         StartCoroutine(PressTexture(obj));
@@ -243,7 +246,8 @@ public class DownloadController : MonoBehaviour {
     /// </summary>
     /// <param name="ar"></param>
     void CreateGroundPlane(Ar ar) {
-        GameObject plane = GameObject.CreatePrimitive(PrimitiveType.Cube);
+        Destroy(groundPlane);
+        GameObject plane = groundPlane = GameObject.CreatePrimitive(PrimitiveType.Cube);
         plane.GetComponent<Renderer>().enabled = false;
         plane.layer = LayerMask.NameToLayer("GroundPlane");
         BoxCollider b = plane.GetComponent<BoxCollider>();
@@ -314,7 +318,7 @@ public class DownloadController : MonoBehaviour {
             }
             yield return null;
         }
-        result(true);
+        result(modelList.Count == models.Length);
     }
 
     IEnumerator LoadModelCoroutine(Model modelObj, int i, string productId, List<GameObject> modelList, float scale, string modelURL) {
@@ -528,7 +532,7 @@ public class DownloadController : MonoBehaviour {
 
                 // specMetTexture = texture
                 if (!string.IsNullOrEmpty(shaderValues.specularMap)) {
-                    newMat.EnableKeyword("_SPECCGLOSSMAP");
+                    newMat.EnableKeyword("_SPECGLOSSMAP");
 
                     yield return StartCoroutine(Download.LoadAsset(shaderValues.specularMap, action => specMetTexture = action));
                     newMat.SetTexture("_SpecGlossMap", specMetTexture);
@@ -694,8 +698,10 @@ public class DownloadController : MonoBehaviour {
                 this.GetType().ToString(), "SetSwatches"});
             yield break;
         }
-        string tsName = productMaterial.name.ToLower();
-            tsName = tsName.Replace('_', ' ');
+        string tsName = productMaterial.name;
+        if (tsName != null) {
+            tsName = tsName.ToLower().Replace('_', ' ');
+        }
 
             textureArray[j] = new TextureStorage(productMaterial, tsName, modObj, swatchTexture, swatchUrl);
     }

@@ -20,14 +20,14 @@ public class DownloadFreezeUI : MonoBehaviour, ISetFromConfig
             return;
         }
         string path = images.freezeNoImageSavedURL;
-        
-        Singleton<AppController>.Instance.StartCoroutine(GetDataFromServer(serverUrl, path));
 
         if (path == null)
         {
             Destroy(this);
             return;
         }
+
+        Singleton<AppController>.Instance.StartCoroutine(GetDataFromServer(serverUrl, path));
     }
 
     IEnumerator GetDataFromServer(string serverUrl, string url)

@@ -64,11 +64,13 @@ public class DownloadMarker : MonoBehaviour, ISetFromConfig
 		using (TextWriter tw = new StreamWriter (ResolveMarkerPath (markerXmlURL), false, Encoding.ASCII)) {
 			xml.Serialize (tw, config);
 		}
+		xmlWWW.Dispose ();
 
 		var datURL = serverUrl + markerDatURL;
 		var datWWW = new WWW (datURL);
 		yield return datWWW;
 		File.WriteAllBytes (ResolveMarkerPath (markerDatURL), datWWW.bytes);
+		datWWW.Dispose ();
 		Destroy (this);
 	}
 

@@ -1,5 +1,6 @@
 using JSON;
 using System;
+using System.Globalization;
 
 using UnityEngine;
 
@@ -20,10 +21,9 @@ public class FreezeData
 
 	public float GetFOV ()
 	{
-		string str = Json.GetString (FreezeView.ProjectionMatrix);
 		float fov = 0;
 		try {
-			fov = float.Parse(str);
+			fov = Mathf.Atan(1 / GetMatrix4x4()[1, 1]) * 2 * Mathf.Rad2Deg;
 		} catch (Exception) {}
 		return fov;
 	}
@@ -36,9 +36,9 @@ public class FreezeData
 		for (int i = 0; i < 4; i++) {
 			for (int j = 0; j < 4; j++) {
 				try {
-					matrix4x4[i, j] = float.Parse (json [indebt].Str);
-					indebt ++;
+					matrix4x4[i, j] = float.Parse (json [indebt].Str, CultureInfo.InvariantCulture);
 				} catch (Exception) {}
+				indebt ++;
 			}
 		}
 		return matrix4x4;

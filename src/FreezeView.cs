@@ -1,6 +1,7 @@
 using JSON;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -68,7 +69,7 @@ public class FreezeView
 		switch (freezeSaving) {
 			case FreezeSaving.Local:
 				deleteExistingItems();
-				string time = DateTime.Now.ToString("yy_mm_dd_hh_mm_ss");
+				string time = DateTime.Now.ToString("yy_MM_dd_HH_mm_ss");
 				string newPath = Path.Combine(path, time);
 
 				if (!Directory.Exists(newPath))
@@ -138,6 +139,9 @@ public class FreezeView
 					string url = Path.Combine (dirPath, fileInfo [j].Name);
 					switch (extension) {
 						case ".png":
+							if (sprite != null) {
+								GameObject.Destroy (sprite.texture);
+							}
 							sprite = GetBackgroundPicture (url);
 							break;
 						case ".json":
@@ -199,7 +203,7 @@ public class FreezeView
 		jSON.Add(ModelRotation, modelTr.rotation.eulerAngles.ToString());
 		var jsonPM = new JSONArray ();
 		for (int i = 0; i < 16; i++) {
-			jsonPM.Add (projectionMatrix [i / 4, i % 4].ToString());
+			jsonPM.Add (projectionMatrix [i / 4, i % 4].ToString(CultureInfo.InvariantCulture));
 		}
 		jSON.Add(ProjectionMatrix, jsonPM);
 		return jSON.ToString();

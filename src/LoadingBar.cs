@@ -74,6 +74,8 @@ public class LoadingBar : MonoBehaviour
         }
         if (coroutine != null)
         {
+            StopCoroutine(coroutine);
+            coroutine = LoaderMovementCoroutine();
             StartCoroutine(coroutine);
         }
     }
@@ -90,7 +92,7 @@ public class LoadingBar : MonoBehaviour
 
     public void HandleOnQuit()
     {
-        loaderRT.anchorMax = new Vector2(0, fullAnchorValue.x);
+        loaderRT.anchorMax = new Vector2(0, fullAnchorValue.y);
         amount = 0;
         index = 0;
     }

@@ -32,6 +32,9 @@ public class NetworkController : MonoBehaviour
     public IEnumerator InitDownloadRoutine(string version)
 	{
 		yield return StartCoroutine (DownloadConfig ());
+		if (configJSON == null) {
+			yield break;
+		}
 		Singleton<AppController>.Instance.NetworkError (false);
 		yield return null;
 		var settersList = new List<ISetFromConfig> ();		

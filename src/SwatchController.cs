@@ -165,11 +165,12 @@ public class SwatchController : MonoBehaviour, ISwatch, ITrackingEventListener
             return;
         }
         this.cg.alpha = value ? 1f : 0f;
+        this.cg.interactable = this.cg.blocksRaycasts = value;
     }
 
     public void ResetSwatch(object o)
     {
         cg.alpha = 0f;
-        isUIOn = !isUIOn;
+        isUIOn = false;
     }
 }

@@ -41,6 +41,7 @@ public class SwatchCreator : MonoBehaviour
 		
 		modelNameObjectDict = new Dictionary<int,GameObject>();
 		buttonDict = new Dictionary<int,CanvasGroup>();
+		horVertLayoutGroupList = new List<HorizontalOrVerticalLayoutGroup>();
 		if( controller != null )
 		{
 			dlCtrl = controller.GetComponent<DownloadController>();
@@ -141,12 +142,15 @@ public class SwatchCreator : MonoBehaviour
                 separationTextComp.text = entry.Key.name;
 			}
 
-			cursor.CurrentButtonTransform = GetFirstItemUnderLayout( firstButtonTransform );
-
-			CanvasGroup canvasGroup = firstButtonTransform.GetComponent<CanvasGroup>();
-			if( canvasGroup != null )
+			if( firstButtonTransform != null )
 			{
-				canvasGroup.alpha = 1;
+				cursor.CurrentButtonTransform = GetFirstItemUnderLayout( firstButtonTransform );
+
+				CanvasGroup canvasGroup = firstButtonTransform.GetComponent<CanvasGroup>();
+				if( canvasGroup != null )
+				{
+					canvasGroup.alpha = 1;
+				}
 			}
 			modelTitleObject.transform.SetAsFirstSibling();
 		}
@@ -239,6 +243,10 @@ public class SwatchCreator : MonoBehaviour
     	GameObject buttonContainer = ButtonContainer(productNameObject, ts.TextureName);
 
     	ButtonSwatchObject(buttonContainer, productNameObject, ts, cursor);
+		if( buttonContainer == null )
+		{
+			return null;
+		}
 
     	ButtonTextObject(buttonContainer, ts.TextureName);
 
@@ -304,7 +312,7 @@ public class SwatchCreator : MonoBehaviour
                     new string[] {"Appname", "Product", "Exception", "Class", "Method"},
                     new object[] {AppController.Instance.ApplicationName, ts.ModelObject.name, ex.Message, this.GetType().ToString(), "ButtonSwatchObject"});
 				
-				UnityEngine.Object.Destroy(buttonContainer);
+				UnityEngine.Object.DestroyImmediate(buttonContainer);
                 return;
             }
         }

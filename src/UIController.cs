@@ -53,6 +53,7 @@ public class UIController : MonoBehaviour, IAppStateListener, IGUIControl, ISetF
 	private string prodId;
 
 	private DownloadController dlCtrl;
+	private AppController appController;
 
 	private ISwatch swatchSome;
 
@@ -141,6 +142,7 @@ public class UIController : MonoBehaviour, IAppStateListener, IGUIControl, ISetF
 
 		scanBtnComp = scanBtn.GetComponent<Button>();
 
+		appController = controller;
 		controller.OnProductRequest += HandleOnProductRequest;
 
         Helper.SetActiveWithCheck(vignette, false, "Vignette");
@@ -162,6 +164,7 @@ public class UIController : MonoBehaviour, IAppStateListener, IGUIControl, ISetF
 
 	void HandleOnProductRequest (object sender, ProductRequestEventArg prea)
 	{
+		prodId = prea.name;
 		uiView.HandleOnProductRequest (prea.view);
 	}
 
@@ -189,6 +192,11 @@ public class UIController : MonoBehaviour, IAppStateListener, IGUIControl, ISetF
 		if( miniMode != null )
 		{
 			miniMode.OnMiniMode -= HandleOnMiniMode;
+		}
+
+		if( appController != null )
+		{
+			appController.OnProductRequest -= HandleOnProductRequest;
 		}
 	}
 

@@ -297,6 +297,11 @@ public class UIView : MonoBehaviour
         Helper.SetActiveWithCheck(snapshotObject, true);
 
         Image img = snapshotObject.transform.Find("SnapshotImage").GetComponent<Image>();
+        if (img.sprite != null)
+        {
+            GameObject.Destroy(img.sprite.texture);
+            GameObject.Destroy(img.sprite);
+        }
 
         img.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 

@@ -163,7 +163,7 @@ public class UserDefinedTargetEventHandler : MonoBehaviour, IUserDefinedTarget, 
     public void BuildNewTarget()
     {
         mImageTracker = TrackerManager.Instance.GetTracker<ObjectTracker>();
-        if (mImageTracker != null)
+        if (mImageTracker != null && mBuiltDataSet == null)
         {
             mBuiltDataSet = mImageTracker.CreateDataSet(); mImageTracker.ActivateDataSet(mBuiltDataSet);
         }

@@ -21,19 +21,6 @@ public class Web2App
         this.webViewController = webViewController;
     }
 
-    private WebViewController WebView
-    {
-        get
-        {
-            // AppController passes its web view before it is set
-            if (webViewController == null)
-            {
-                webViewController = controller.WebView;
-            }
-            return webViewController;
-        }
-    }
-
     public bool LaunchedFromWeb2App()
     {
         if (link == null)
@@ -52,17 +39,17 @@ public class Web2App
         Debug.Log("Web2App link " + link);
 
         int hash = link.IndexOf('#');
-        UniWebView view = WebView.GetComponent<UniWebView>();
+        UniWebView view = webViewController.GetComponent<UniWebView>();
         if (view == null)
         {
             // the catalogue opens at the link when the discover scene loads
             if (hash >= 0)
             {
-                WebView.SetWebState(link.Substring(hash + 1));
+                webViewController.SetWebState(link.Substring(hash + 1));
             }
             else
             {
-                WebView.SetChangeURL(link);
+                webViewController.SetChangeURL(link);
             }
         }
         else

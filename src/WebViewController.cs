@@ -274,20 +274,20 @@ public class WebViewController : MonoBehaviour
         switch (sceneType)
         {
             case SceneType.AR:
-                if (Application.loadedLevelName != "ARScene")
+                if (Application.loadedLevelName != AppController.TechSceneName)
                 {
                     Singleton<AppController>.Instance.LoadScene("SDTechScene", view);
                 }
                 break;
             case SceneType.Discover:
-                if (Application.loadedLevelName != "DiscoverScene")
+                if (Application.loadedLevelName != AppController.DiscoverSceneName)
                 {
                     Singleton<AppController>.Instance.LoadScene("SDDiscoverScene", View.None);
                     Singleton<AppController>.Instance.scanMode = false;
                 }
                 break;
             case SceneType.Start:
-                if (Application.loadedLevelName != "StartScene")
+                if (Application.loadedLevelName != AppController.StartSceneName)
                 {
                     Singleton<AppController>.Instance.LoadScene("SDStartScene", View.None);
                 }
@@ -342,9 +342,16 @@ public class WebViewController : MonoBehaviour
             else
             {
                 var results = Json.Deserialize(result) as IList;
+                if (results == null)
+                {
+                    return;
+                }
                 foreach (object resultDic in results)
                 {
-                    HandleCallBackAction(resultDic as Dictionary<string, object>);
+                    if (resultDic is Dictionary<string, object>)
+                    {
+                        HandleCallBackAction((Dictionary<string, object>)resultDic);
+                    }
                 }
             }
         }

@@ -68,6 +68,14 @@ public class ArTests : IDisposable
         AssertScanUI(true);
         Assert.True(VuforiaHost.Found(null));
         AssertScanUI(false);
+        for (int i = 2; i <= 6; i++)
+        {
+            Assert.True(VuforiaHost.Lost(null));
+            App.Until(() => Shown("ScanBtn") && VuforiaHost.FrameQuality(2));
+            Assert.True(Host.Click("ScanBtn"));
+            App.Until(() => Shown("UserDefinedTarget-" + i));
+        }
+        Assert.False(Shown("UserDefinedTarget-1"), "the sixth target replaces the oldest");
     }
 
     [Fact]

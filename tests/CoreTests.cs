@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Globalization;
 using JSON;
 using UnityEngine;
 using Xunit;
@@ -81,19 +82,25 @@ public class CoreTests
         camera.transform.position = new Vector3(1.5f, 2f, -3.5f);
         camera.transform.rotation = Quaternion.Euler(10f, 20f, 0f);
         FreezeView view = new FreezeView();
+        // saved in a comma-decimal language, read after the phone switched to English
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         view.GetTransforms(camera.transform, camera.transform, camera.projectionMatrix);
         view.FreezeViewCallback(new Texture2D(4, 4));
         view.SaveData();
+        CultureInfo.CurrentCulture = new CultureInfo("en-US");
 
         FreezeData data = null;
         new FreezeView().GetItems(new GameObject("items").AddComponent<Runner>(), d => data = d);
         App.Until(() => data != null);
+        CultureInfo.CurrentCulture = culture;
         Assert.Equal(4, data.Picture.texture.width);
         Matrix4x4 read = data.GetMatrix4x4();
         for (int i = 0; i < 16; i++)
         {
             Assert.Equal(camera.projectionMatrix[i / 4, i % 4], read[i / 4, i % 4]);
         }
+        Assert.Equal(camera.fieldOfView, data.GetFOV(), 3);
         Assert.True(camera.transform.position == Helper.ConvertJsonKeyToVector3(data.Json, FreezeView.CamPosition));
         Assert.True(camera.transform.rotation == Quaternion.Euler(Helper.ConvertJsonKeyToVector3(data.Json, FreezeView.CamRotation)));
     }

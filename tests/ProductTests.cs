@@ -52,10 +52,11 @@ public class ProductTests : IDisposable
 
     static void AssertMaterial(string part, JsonElement json)
     {
-        JsonElement values = json.GetProperty("shaderValues"), metallic;
+        JsonElement values = json.GetProperty("shaderValues"), metallic, specular;
         Assert.Equal(Shaders[S(json, "shader")], Mat(part).shader.name);
         Assert.Equal(Pixel(S(values, "albedoMap")), Pixel(Mat(part).mainTexture));
         if (values.TryGetProperty("metallicMap", out metallic)) Assert.Equal(Pixel(metallic.GetString()), Pixel(Mat(part).GetTexture("_MetallicGlossMap")));
+        Assert.Equal(values.TryGetProperty("specularMap", out specular), Mat(part).IsKeywordEnabled("_SPECGLOSSMAP"));
     }
 
     static string[] Names(string path) { return GameObject.Find(path).transform.Cast<Transform>().Select(t => t.name).ToArray(); }
@@ -110,16 +111,34 @@ public class ProductTests : IDisposable
     {
         App.Start();
         View("chair");
+        Assert.True(Host.Click("ColorBtn"));
         Assert.True(Host.Click("BackBtn"));
         Catalogue();
         Assert.Empty(Buttons());
+        Assert.Null(GameObject.Find(UI + "LogoProductName"));
         View("lamp");
         Assert.Equal(new[] { "ShadowUnlit", "lamp" }, Names("AppController/Nova Lamp/Container"));
         Assert.Equal(new[] { "ButtonContainer_black metal", "ButtonContainer_amber glass" }, Buttons());
     }
 
+    // a product of the test's own, beside the samples: parts are (name, [(material name, swatch), ...])
+    static void Product(string id, params object[] parts)
+    {
+        string data = "http://jalrovex.example/data/", models = "";
+        for (int i = 0; i < parts.Length; i += 2)
+        {
+            string materials = "";
+            foreach (string[] m in (string[][])parts[i + 1])
+                materials += (materials == "" ? "" : ",") + "{" + (m[0] == null ? "" : "\"name\":\"" + m[0] + "\",") + "\"shader\":\"UnlitTexture\",\"shaderValues\":{\"albedoMap\":\""
+                    + data + "textures/trial_teal.png\"}," + (m[1].Contains("/") ? "\"swatchURL2x\":\"" + data + m[1] : "\"swatch\":\"" + m[1]) + "\"}";
+            models += (models == "" ? "" : ",") + "{\"name\":\"" + parts[i] + "\",\"modelURL\":\"" + data + "meshes/" + parts[i] + ".mesh\",\"productMaterials\":[" + materials + "]}";
+        }
+        File.WriteAllText(Server.Content + "/jalrovex.example/data/product/" + id + ".json", "{\"info\":{\"name\":\"" + id + "\"},\"ar\":{\"contactShadowModelURL\":\"" + data
+            + "meshes/shadow.mesh\",\"contactShadowTextureURL\":\"" + data + "shadows/round_shadow.png\",\"models\":[" + models + "]}}");
+    }
+
     [Fact]
-    public void AMissingProductShowsTheMessageAndABadHexSwatchIsDroppedBothTracked()
+    public void AMissingProductOrPartShowsTheMessageAndBadSwatchesAreDroppedTracked()
     {
         App.Start();
         View3D("nosuch");
@@ -127,8 +146,20 @@ public class ProductTests : IDisposable
         Assert.Equal("A problem occured.\nThe product could not be downloaded", App.Find<Text>(UI + "IssueMessage/Text").text);
         Assert.Contains("engagement.track(\"TrackError\",{\"Appname\":\"Jalrovex\",\"Product\":\"nosuch\"", log.ToString());
         Assert.True(Host.Click("BackBtn"));
+        Product("halfbox", "cube", new[] { new[] { "Teal", "ffffff" } }, "nosuch", new[] { new[] { "Teal", "ffffff" } });
+        View3D("halfbox");
+        App.Until(() => GameObject.Find(UI + "IssueMessage") != null);
+        Assert.True(Host.Click("BackBtn"));
         View("badswatch");
         Assert.Equal(new[] { "ButtonContainer_orange" }, Buttons());
         Assert.Contains("\"Method\":\"ButtonSwatchObject\"", log.ToString());
+        Assert.True(UnityEngine.Object.FindObjectOfType<Cursor>().CurrentButtonTransform != null, "the cursor is on a button that stays");
+        Assert.True(Host.Click("BackBtn"));
+        // a part whose swatches all fail, and a second colour without a name
+        Product("oddbox", "cube", new[] { new[] { "Zed", "zz0000" }, new[] { "Gone", "swatches/none.png" } },
+            "lamp", new[] { new[] { "Plain", "ffffff" }, new[] { null, "swatches/bad_orange.png" } });
+        View("oddbox");
+        Assert.Equal(new[] { "ButtonContainer_", "ButtonContainer_plain" }, Buttons().OrderBy(n => n));
+        Assert.DoesNotContain("EXCEPTION", log.ToString());
     }
 }

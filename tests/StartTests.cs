@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.IO.Compression;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -26,10 +28,41 @@ public class StartTests
     {
         App.NewDataFolder();
         PlayerPrefs.SetString("launchParams", "configURL=http://jalrovex.example/missing.json.gz");
-        Launch();
-        Text issue = Object.FindObjectOfType<IssueMessage>().GetComponentInChildren<Text>();
-        App.Until(() => issue.text == "Network issue" && issue.gameObject.activeInHierarchy);
+        TextWriter console = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            Launch();
+            Text issue = Object.FindObjectOfType<IssueMessage>().GetComponentInChildren<Text>();
+            App.Until(() => issue.text == "Network issue" && issue.gameObject.activeInHierarchy);
+            Host.RunFrames(30);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
         Assert.Equal(AppController.InitialSceneName, Application.loadedLevelName);
+        Assert.DoesNotContain("EXCEPTION", log.ToString());
+    }
+
+    [Fact]
+    public void AConfigWithoutTheFreezeImageFetchesNone()
+    {
+        App.NewDataFolder();
+        string sample = Path.Combine(Server.Content, "jalrovex.example", "v2", "live", "Jalrovex", "1.0", "config.json.gz");
+        string text = new StreamReader(new GZipStream(File.OpenRead(sample), CompressionMode.Decompress)).ReadToEnd();
+        string config = Path.Combine(Server.Content, "jalrovex.example", "nofreeze", "config.json.gz");
+        Directory.CreateDirectory(Path.GetDirectoryName(config));
+        using (StreamWriter writer = new StreamWriter(new GZipStream(File.Create(config), CompressionMode.Compress)))
+        {
+            writer.Write(Regex.Replace(text, "\"freezeNoImageSavedURL\":[^,]*,", ""));
+        }
+        PlayerPrefs.SetString("launchParams", "configURL=http://jalrovex.example/nofreeze/config.json.gz");
+        Launch();
+        App.Until(() => Application.loadedLevelName == AppController.DiscoverSceneName);
+        Host.RunUntil(() => false, 1);
+        Assert.Null(AppController.Instance.transform.Find("EdgeUI/FreezeIssue").GetComponent<Image>().sprite);
     }
 
     [Fact]
