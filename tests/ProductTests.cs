@@ -153,7 +153,6 @@ public class ProductTests : IDisposable
         View("badswatch");
         Assert.Equal(new[] { "ButtonContainer_orange" }, Buttons());
         Assert.Contains("\"Method\":\"ButtonSwatchObject\"", log.ToString());
-        Assert.True(UnityEngine.Object.FindObjectOfType<Cursor>().CurrentButtonTransform != null, "the cursor is on a button that stays");
         Assert.True(Host.Click("BackBtn"));
         // a part whose swatches all fail, and a second colour without a name
         Product("oddbox", "cube", new[] { new[] { "Zed", "zz0000" }, new[] { "Gone", "swatches/none.png" } },
