@@ -323,9 +323,7 @@ public class UIController : MonoBehaviour, IAppStateListener, IGUIControl, ISetF
         cameraRef.clearFlags = CameraClearFlags.Depth;
         cameraRef.depth = 1;
 
-		Matrix4x4 matrix4x4 = freezeData.GetMatrix4x4();
-
-		float num = Mathf.Atan(1 / matrix4x4[1,1]) * 2 * 57.29578f;
+		float num = freezeData.GetFOV();
 		Debug.Log(num);
 		cameraRef.fieldOfView = num;
         
