@@ -7,9 +7,16 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
+// What the app prints goes to log.
 [Collection("server")]
-public class StartTests
+public class StartTests : IDisposable
 {
+    readonly TextWriter console = Console.Out;
+    readonly StringWriter log = new StringWriter();
+
+    public StartTests() { Console.SetOut(log); }
+    public void Dispose() { Console.SetOut(console); }
+
     [Fact]
     public void StartAppliesTheConfigAndOpensTheCatalogue()
     {
@@ -28,20 +35,10 @@ public class StartTests
     {
         App.NewDataFolder();
         PlayerPrefs.SetString("launchParams", "configURL=http://jalrovex.example/missing.json.gz");
-        TextWriter console = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try
-        {
-            Launch();
-            Text issue = Object.FindObjectOfType<IssueMessage>().GetComponentInChildren<Text>();
-            App.Until(() => issue.text == "Network issue" && issue.gameObject.activeInHierarchy);
-            Host.RunFrames(30);
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
+        Launch();
+        Text issue = Object.FindObjectOfType<IssueMessage>().GetComponentInChildren<Text>();
+        App.Until(() => issue.text == "Network issue" && issue.gameObject.activeInHierarchy);
+        Host.RunFrames(30);
         Assert.Equal(AppController.InitialSceneName, Application.loadedLevelName);
         Assert.DoesNotContain("EXCEPTION", log.ToString());
     }
