@@ -26,7 +26,7 @@ public class StartTests : IDisposable
         Assert.Equal("http://jalrovex.example/data/", app.GetDataURL());
         Assert.Equal("Point the camera\nat the marker", Object.FindObjectOfType<AdviceText>().ScanAdviceLabel);
         Assert.Equal("http://content.example/data/index.html", app.GetComponent<UniWebView>().url);
-        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "markers", "Jalrovex", "Jalrovex.xml")));
+        App.Until(() => File.Exists(Path.Combine(Application.persistentDataPath, "markers", "Jalrovex", "Jalrovex.xml")));
     }
 
     // The TrackError goes out before the message: a throw in it would leave the message unshown.
