@@ -94,7 +94,7 @@ public class Analytics : MonoBehaviour
 
         string lastState = appState.CurrentState.ToString();
 
-        SendAnalytic("close_ar", new string[] { "scene", "prodId" }, new object[] { lastState, prodId });
+        SendAnalytic("move_ar", new string[] { "scene", "prodId" }, new object[] { lastState, prodId });
     }
 
     /// <summary>

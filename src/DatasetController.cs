@@ -32,7 +32,8 @@ public class DatasetController : Singleton<DatasetController> {
         {
             return;
         }
-        var subfolders = Directory.GetDirectories(Path.Combine(Application.persistentDataPath, "markers/"));
+        var markersPath = Path.Combine(Application.persistentDataPath, "markers/");
+        var subfolders = Directory.Exists(markersPath) ? Directory.GetDirectories(markersPath) : new string[0];
         if (subfolders.Length == 0)
         {
             return;

@@ -366,6 +366,7 @@ public class DownloadController : MonoBehaviour {
     #endregion
 
     IEnumerator DownloadTexture(Model[] models, Info info, ModelController modelController, System.Action<bool> result) {
+        bool swatchesLoaded = true;
         for (int i = 0; i < models.Length; i++) {
             OnDownloadStep();
             Model modelObj = models[i];
@@ -395,7 +396,7 @@ public class DownloadController : MonoBehaviour {
                 if (!string.IsNullOrEmpty(swatchUrl)) {
                     yield return StartCoroutine(Download.LoadAsset(swatchUrl, (value) => swatchTexture = value));
                     // some swatches can be refused by unity for bad format
-                    if (swatchTexture == null) { result(false); }
+                    if (swatchTexture == null) { swatchesLoaded = false; }
                 }
                 else {
                     swatchUrl = productMaterial.swatch;
@@ -409,7 +410,7 @@ public class DownloadController : MonoBehaviour {
             tsArray[0] = new TextureStorage(productMaterial, tsName, modObj, swatchTexture, swatchUrl);
             modObj.GetComponent<VisualModelController>().CurrentTextureStorage = tsArray[0];
         }
-        result(true);
+        result(swatchesLoaded);
     }
 
     public IEnumerator SetNewTexture(GameObject modObj, ProductMaterial productMaterial) {
