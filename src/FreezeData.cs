@@ -32,13 +32,13 @@ public class FreezeData
 	{
 		var matrix4x4 = new Matrix4x4();
 		JSONArray json = Json.GetArray (FreezeView.ProjectionMatrix);
-		int indebt = 0;
+		int index = 0;
 		for (int i = 0; i < 4; i++) {
 			for (int j = 0; j < 4; j++) {
 				try {
-					matrix4x4[i, j] = float.Parse (json [indebt].Str, CultureInfo.InvariantCulture);
+					matrix4x4[i, j] = float.Parse (json [index].Str, CultureInfo.InvariantCulture);
 				} catch (Exception) {}
-				indebt ++;
+				index ++;
 			}
 		}
 		return matrix4x4;
