@@ -55,7 +55,7 @@ public class UIController : MonoBehaviour, IAppStateListener, IGUIControl, ISetF
 	private DownloadController dlCtrl;
 	private AppController appController;
 
-	private ISwatch swatchSome;
+	private ISwatch swatch;
 
 	private ScreenshotHandle screenshot;
 	private TextureStorage currentSwatchTexture;
@@ -155,7 +155,7 @@ public class UIController : MonoBehaviour, IAppStateListener, IGUIControl, ISetF
 		dlCtrl = newDownloadManager;
 		dlCtrl.OnProductDataEvent += HandleProductReady;
 
-		swatchSome = (ISwatch)GetComponent(typeof(ISwatch));
+		swatch = (ISwatch)GetComponent(typeof(ISwatch));
 
 		screenshot = new ScreenshotHandle(vignette);
 
@@ -243,7 +243,7 @@ public class UIController : MonoBehaviour, IAppStateListener, IGUIControl, ISetF
 
 	public void SetTutorial()
 	{
-		swatchSome.ResetSwatch(this);
+		swatch.ResetSwatch(this);
 		uiView.SetTutorial();
 	}
 
