@@ -455,7 +455,7 @@ public class DownloadController : MonoBehaviour {
             for (int j = 1; j < productMaterials.Length; j++) {
                 if (tsArray[j] == null) continue;
                 // try to get the texture saved in the rom, in case there is no connexion
-                // if we do not do that, the ruse can change the swatch during the texture download
+                // if we do not do that, the user can change the swatch during the texture download
                 // and update_textures can be canceled
                 yield return StartCoroutine(GetTexturesInMemory(productMaterials[j]));
 
